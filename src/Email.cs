@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class Email : MonoBehaviour
+{ 
+	private string emailAddress = "levels@studio.example";
+	private string subject = "AtomPop Level";
+	public void Send(string body)
+	{
+		string url = emailAddress;
+		subject = EscapeURLFunction(subject);
+		Debug.Log("mailto:" + url + "?subject=" + subject + "&body="+body);
+		Application.OpenURL("mailto:"+url+"?subject="+subject+"&body="+body);
+	}
+	
+	string EscapeURLFunction (string url)
+	{
+		// EscapeURL turns spaces into plus signs, but mailto needs %20.
+		return WWW.EscapeURL(url).Replace("+","%20");
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class Rotation : MonoBehaviour 
+{
+	public float speed; 
+
+	// Use this for initialization
+	void Start () 
+	{
+		InvokeRepeating("Rotate", 0, 0.025f);
+	}
+	
+	private void Rotate()
+	{
+		// The angle per call is speed times the last frame's delta time.
+		transform.Rotate(Vector3.forward * Time.deltaTime * speed);
+	}
+}
