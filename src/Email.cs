@@ -7,9 +7,9 @@ public class Email : MonoBehaviour
 	public void Send(string body)
 	{
 		string url = emailAddress;
-		subject = EscapeURLFunction(subject);
-		Debug.Log("mailto:" + url + "?subject=" + subject + "&body="+body);
-		Application.OpenURL("mailto:"+url+"?subject="+subject+"&body="+body);
+		string escaped = EscapeURLFunction(subject);
+		Debug.Log("mailto:" + url + "?subject=" + escaped + "&body="+body);
+		Application.OpenURL("mailto:"+url+"?subject="+escaped+"&body="+body);
 	}
 	
 	string EscapeURLFunction (string url)
