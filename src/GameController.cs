@@ -720,7 +720,7 @@ public class GameController : MonoBehaviour {
     }
 
     void Update () {
-        if (ui.state != UIManager.State.InGame && ui.state != UIManager.State.Tutorial) {
+        if (ui.state != UIManager.State.InGame && ui.state != UIManager.State.Tutorial && ui.state != UIManager.State.Test) {
             return;
         }
         if (Input.touches.Length > 0) {
