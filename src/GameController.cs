@@ -456,10 +456,10 @@ public class GameController : MonoBehaviour {
             adHasPlayed = false;
             // removeAds starts at 3, so the first ad shown gives 4, which is 1 mod 3, and prompts.
             // Prompts then follow on every third ad: 4, 7, 10.
+            removeAds++;
             if (removeAds % 3 == 1) {
                 ui.DisplayRemoveAdsAsk ();
             }
-            removeAds++;
         }
         state = State.Idle;
 
