@@ -11,6 +11,8 @@ public class Host
 {
     public readonly Scene scene;
     UIManager.State lastState;
+    string lastArrows = "";
+    int electrons;
 
     public Host(string dataPath)
     {
@@ -35,7 +37,7 @@ public class Host
                     scene.tapArgument = words[words.Length - 1];
                     button = Buttons().FirstOrDefault(b => b.interactable && Names(b).Contains(name));
                 }
-                if (button == null) output.Add("nothing to tap: " + name);
+                if (button == null) output.Add("nothing to tap: " + string.Join(" ", words.Skip(1)));
                 else button.onClick.Invoke();
                 break;
             case "swipe":
@@ -87,9 +89,21 @@ public class Host
 
     void Watch()
     {
+        int flying = UnityEngine.Object.FindObjectsOfType<Electron>().Length;
+        if (flying > electrons) Engine.Log("[electrons] " + flying + " flying");
+        electrons = flying;
+        string arrows = string.Join(", ", Arrows());
+        if (arrows != lastArrows && arrows != "") Engine.Log("[arrows] " + arrows);
+        lastArrows = arrows;
         if (scene.ui.state == lastState) return;
         lastState = scene.ui.state;
         Engine.Log("[screen] " + lastState);
+    }
+
+    IEnumerable<string> Arrows()
+    {
+        DirectionUIManager d = scene.directions;
+        return new[] { d.up, d.down, d.left, d.right, d.ul, d.ur, d.ll, d.lr }.Where(a => a.enabled).Select(a => a.name.Substring(6));
     }
 
     /// <summary>On screen: it and its parents active, scaled to at least 0.5, under enabled Canvases.</summary>
@@ -136,15 +150,16 @@ public class Host
             if (click != null && click.star1.enabled) text += " " + Stars(click.star1, click.star2, click.star3);
             return b.interactable ? text : text + " (off)";
         })));
-        DirectionUIManager d = scene.directions;
-        var arrows = new[] { d.up, d.down, d.left, d.right, d.ul, d.ur, d.ll, d.lr }.Where(a => a.enabled).Select(a => a.name.Substring(6));
-        lines.Add("arrows: " + string.Join(", ", arrows));
+        lines.Add("arrows: " + string.Join(", ", Arrows()));
         foreach (Atom atom in UnityEngine.Object.FindObjectsOfType<Atom>())
         {
             Vector3 p = atom.transform.position;
             lines.Add(string.Format(CultureInfo.InvariantCulture, "atom ({0:0.##}, {1:0.##}) bits {2} {3}{4}",
                 p.x, p.y, atom.bits, Colour(atom.bits), atom.movable ? "" : " fixed"));
         }
+        Color[] colours = scene.gc.atomic.GetComponent<Atom>().orbitalColors;
+        var slots = scene.objective.slots.Where(i => OnScreen(i.gameObject)).Select(i => Colour((1 << Array.IndexOf(colours, i.color)) - 1));
+        if (slots.Any()) lines.Add("objective: " + string.Join(", ", slots));
         SummaryManager sm = scene.summary;
         if (OnScreen(sm.gameObject) && sm.star1.enabled) lines.Add("summary stars: " + Stars(sm.star1, sm.star2, sm.star3));
         var texts = UnityEngine.Object.FindObjectsOfType<Text>()

@@ -141,6 +141,7 @@ public class Scene
         Add<CircleCollider2D>(electronPrefab).radius = 0.2f;
         Add<SpriteRenderer>(electronPrefab);
         Add<TrailRenderer>(electronPrefab);
+        Add<AudioSource>(electronPrefab);
         Add<ElectronAudioController>(electronPrefab);
         Add<TrailAbbributes>(electronPrefab);
 

@@ -32,16 +32,22 @@ namespace UnityEngine
         [NonSerialized] bool visible;
         public bool isVisible => visible;
 
-        /// <summary>End of frame: visible when enabled, active and in the camera's view; leaving sends OnBecameInvisible.</summary>
+        /// <summary>End of frame: visible when enabled, active and in the camera's view; leaving the view sends OnBecameInvisible.</summary>
         internal void CheckVisible(Camera cam)
         {
             Vector3 s = transform.lossyScale;
             bool now = enabled && gameObject.activeInHierarchy && cam != null
                 && cam.InView(transform.position, 0.5f * Math.Max(Math.Abs(s.x), Math.Abs(s.y)));
-            bool was = visible;
-            visible = now;
-            if (was && !now)
-                foreach (MonoBehaviour b in gameObject.components.OfType<MonoBehaviour>().ToList()) Engine.Send(b, "OnBecameInvisible");
+            if (now) visible = true;
+            else Hide();
+        }
+
+        /// <summary>A visible renderer that is disabled or deactivated sends OnBecameInvisible at once.</summary>
+        internal void Hide()
+        {
+            if (!visible) return;
+            visible = false;
+            foreach (MonoBehaviour b in gameObject.components.OfType<MonoBehaviour>().ToList()) Engine.Send(b, "OnBecameInvisible");
         }
     }
 
