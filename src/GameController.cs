@@ -99,7 +99,7 @@ public class GameController : MonoBehaviour {
     public GameData gameData;
     // Status to make sure no unlegal actions are made when the game is changing
     [HideInInspector]
-    public State state = State.Idle;
+    public State state = State.Menu;
     // Data driven puzzle game variable
     [HideInInspector]
     public List<int> recipe;
