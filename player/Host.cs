@@ -160,6 +160,9 @@ public class Host
         Color[] colours = scene.gc.atomic.GetComponent<Atom>().orbitalColors;
         var slots = scene.objective.slots.Where(i => OnScreen(i.gameObject)).Select(i => Colour((1 << Array.IndexOf(colours, i.color)) - 1));
         if (slots.Any()) lines.Add("objective: " + string.Join(", ", slots));
+        SoundController sound = scene.sound;
+        if (OnScreen(sound.soundIcon.gameObject))
+            lines.Add("sound: volume " + (sound.masterMixer.GetFloat("volume", out float volume) ? volume : 0) + " dB, icon " + sound.soundIcon.sprite?.name);
         SummaryManager sm = scene.summary;
         if (OnScreen(sm.gameObject) && sm.star1.enabled) lines.Add("summary stars: " + Stars(sm.star1, sm.star2, sm.star3));
         var texts = UnityEngine.Object.FindObjectsOfType<Text>()

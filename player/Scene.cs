@@ -434,7 +434,6 @@ public class Scene
         flick = Add<Flick>(flickObj);
         flickObj.transform.position = new Vector3(-3.65f, -2, 0);
         tutorial.finger = flickObj;
-        flickObj.SetActive(false);
 
         var closing = Add<Flow>(Obj("Tutorial close", c));
         Canvas Page(string name)
@@ -458,8 +457,6 @@ public class Scene
             Btn(tutorial.tutorialBasicsCanvas.transform, "Tutorial " + n, () => tutorial.RunTutorial(page));
         }
         Canvas[] pages = { tutorial.tutorialBasicsCanvas, tutorial.tutorialPuzzleCanvas, tutorial.tutorialCascadeCanvas };
-        foreach (Canvas page in pages) page.GetComponent<Flow>().deactivateCanvases = pages.Where(p => p != page).ToArray();
-        closing.deactivateCanvases = pages;
 
         tutorialDirection = Obj("Tutorial direction", c);
         tutorialDirection.tag = "Direction";
@@ -471,6 +468,13 @@ public class Scene
         wellDone.gameObject.SetActive(false);
         panels.Add(wellDone.gameObject);
         Add<Flow>(tutorialDirection).activateItems = new[] { wellDone.gameObject };
+        foreach (Canvas page in pages)
+        {
+            page.GetComponent<Flow>().deactivateCanvases = pages.Where(p => p != page).ToArray();
+            page.GetComponent<Flow>().deactivateItems = new[] { wellDone.gameObject };
+        }
+        closing.deactivateCanvases = pages;
+        closing.deactivateItems = new[] { wellDone.gameObject };
         GameObject congrats = Obj("Tutorial congrats", c, 0.001f);
         Add<TutorialCongrats>(congrats);
     }
