@@ -166,7 +166,7 @@ public class Host
         SummaryManager sm = scene.summary;
         if (OnScreen(sm.gameObject) && sm.star1.enabled) lines.Add("summary stars: " + Stars(sm.star1, sm.star2, sm.star3));
         var texts = UnityEngine.Object.FindObjectsOfType<Text>()
-            .Where(t => t.text != "" && OnScreen(t.gameObject) && t.transform.parent.GetComponent<Button>() == null);
+            .Where(t => t.text != "" && OnScreen(t.gameObject) && !t.name.EndsWith(" label"));
         foreach (Text t in texts) lines.Add("text " + t.name + ": " + t.text.Replace("\n", " / "));
         return lines;
     }
