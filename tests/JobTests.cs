@@ -92,7 +92,9 @@ public class JobTests
     {
         using var p = new Play(g => g.WriteLevel("1", 1, new int[0], (0, -2, 1, true), (0, 2, 3, true)));
         p.Write("1", new LevelData { enabled = true, leastswipes = 2, minSwipes = 1, elements = p.Level("1").elements });
-        p.Do("tap Cascade", "tap Levels");
+        p.Do("tap Cascade", "tap Levels", "tap Back");
+        Assert.Equal(UIManager.State.Main, p.State);
+        p.Do("tap Levels");
         var show = p.Do("show");
         Assert.Contains("buttons: Pack 1, Pack 2 (off), Pack 3 (off), Back", show);
         Assert.Contains("text Pack 1 stars: 2/96", show);
@@ -135,13 +137,15 @@ public class JobTests
     [Fact]
     public void AnAdFollowsEnoughWinsAndTheFirstOneAsksToRemoveAds()
     {
-        using var p = new Play(g => g.Write("gamedata", new GameData { nextAd = 1 }));
+        using var p = new Play(g => g.Write("gamedata", new GameData { nextAd = 2 }));
         p.Do("tap Play", "swipe 0 -2 up");
+        Assert.DoesNotContain("[ad] video", p.Do("tap Next"));
+        p.Do("wait 1", "swipe -2 -2 up");
         Assert.Equal(0, p.Scene.gc.nextAd);
         var lines = p.Do("tap Next");
         Assert.Contains("[ad] video", lines);
         Assert.Equal(UIManager.State.RemoveAdsAsk, p.State);
-        Assert.Equal(2, GameController.Level);
+        Assert.Equal(3, GameController.Level);
         p.Do("tap No");
         Assert.Equal(UIManager.State.InGame, p.State);
     }
