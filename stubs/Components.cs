@@ -30,7 +30,6 @@ namespace UnityEngine
     {
         public int sortingOrder;
         [NonSerialized] bool visible;
-        public bool isVisible => visible;
 
         /// <summary>End of frame: visible when enabled, active and in the camera's view; leaving the view sends OnBecameInvisible.</summary>
         internal void CheckVisible(Camera cam)

@@ -32,8 +32,7 @@ namespace UnityEngine
                 case string s: sb.Append(JsonSerializer.Serialize(s)); break;
                 case bool b: sb.Append(b ? "true" : "false"); break;
                 case float f: sb.Append(f.ToString("R", CultureInfo.InvariantCulture)); break;
-                case int or long or double: sb.Append(Convert.ToString(v, CultureInfo.InvariantCulture)); break;
-                case Enum e: sb.Append(Convert.ToInt32(e)); break;
+                case int: sb.Append(Convert.ToString(v, CultureInfo.InvariantCulture)); break;
                 case IList list:
                     sb.Append('[');
                     for (int i = 0; i < list.Count; i++) { if (i > 0) sb.Append(','); Write(sb, list[i]); }
@@ -75,7 +74,6 @@ namespace UnityEngine
             if (t == typeof(bool)) return e.GetBoolean();
             if (t == typeof(int)) return (int)e.GetDouble();
             if (t == typeof(float)) return (float)e.GetDouble();
-            if (t.IsEnum) return Enum.ToObject(t, e.GetInt32());
             if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 Type item = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];

@@ -78,7 +78,9 @@ public sealed class Play : IDisposable
 
     public void Dispose()
     {
+        var errors = Engine.Errors.Select(e => e.ToString()).ToList();
         Engine.Reset(null);
         Directory.Delete(dir, true);
+        Assert.Empty(errors);
     }
 }
