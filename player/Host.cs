@@ -20,7 +20,7 @@ public class Host
         lastState = scene.ui.state;
     }
 
-    /// <summary>Runs one command and then 2 s of game time; returns what happened.</summary>
+    /// <summary>Runs one command and then 2 s of game time (wait: its own time); returns what happened.</summary>
     public List<string> Do(string command)
     {
         string[] words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -45,7 +45,7 @@ public class Host
                 break;
             case "wait":
                 Run(Float(words[1]));
-                break;
+                return Take(output);
             case "show":
                 output.AddRange(Show());
                 return output;
@@ -55,6 +55,11 @@ public class Host
         }
         Watch();
         Run(2);
+        return Take(output);
+    }
+
+    static List<string> Take(List<string> output)
+    {
         output.AddRange(Engine.Lines);
         Engine.Lines.Clear();
         return output;

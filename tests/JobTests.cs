@@ -248,6 +248,10 @@ public class JobTests
         Assert.Equal(new[] { 1, 2 }, p.Atoms.Select(a => a.bits).OrderBy(b => b));
         p.Do("swipe 0 -2 up");
         Assert.Contains("text Well done: Well done!", p.Do("show"));
+        p.Do("tap Tutorial 1");
+        Assert.Equal(new[] { -2f, 2f }, p.Atoms.Select(a => a.transform.position.x).OrderBy(x => x));
+        p.Do("tap Tutorial 2");
+        Assert.Equal(new[] { -2f, 2f }, p.Atoms.Select(a => a.transform.position.y).OrderBy(y => y));
         p.Do("tap Tutorial 3");
         Assert.Equal(new[] { 4, 8 }, p.Atoms.Select(a => a.bits).OrderBy(b => b));
         p.Do("tap Done");

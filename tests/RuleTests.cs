@@ -190,7 +190,10 @@ public class RuleTests
         Transform skip = p.Scene.ui.ingameSkipButton.transform;
         p.Do("swipe -2 2 right");
         Assert.Equal(UIManager.State.PuzzleLose, p.State);
-        p.Do("wait 0.1");
+        p.Scene.ui.ChangeState(UIManager.State.PuzzleLose);
+        p.Do("wait 0.6");
+        Assert.NotEqual(Vector3.one, skip.localScale);
+        p.Do("wait 1");
         Assert.Equal(Vector3.one, skip.localScale);
 
         p.Do("tap Back", "tap Tutorial", "tap Basics", "swipe 0 -2 up");
