@@ -193,11 +193,20 @@ public class Scene
         // UI finger of level 1
         GameObject finger = Obj("Finger", c);
         Add<Image>(finger);
-        Add<FingerMotion>(finger).worldPosition = new Vector3(0, -2, 0);
+        Add<FingerMotion>(finger).worldPosition = new Vector3(-2, -2, 0);
         finger.SetActive(false);
         gc.finger = finger;
 
         BuildHud(c, analytics);
+
+        // Objective display, outside the HUD: the Goal tutorial shows it after hiding the in-game UI
+        GameObject goal = Obj("Objective", c);
+        goal.transform.anchoredPosition = new Vector2(14, 8);
+        objective = Add<ObjectiveManager>(goal);
+        objective.slots = Enumerable.Range(1, 5).Select(i => Add<Image>(Obj("Slot " + i, goal.transform))).ToArray();
+        foreach (Image slot in objective.slots) slot.gameObject.SetActive(false);
+        objective.objectiveText = Label(goal.transform, "Objective text", "");
+
         BuildMenus(c, analytics, email, iap, purchase);
         BuildTutorial(c, analytics);
 
@@ -237,11 +246,6 @@ public class Scene
         hints.two = Add<AtomOrderState>(Obj("Order two", order.transform));
         hints.four = Add<AtomOrderState>(Obj("Order four", order.transform));
         hints.six = Add<AtomOrderState>(Obj("Order six", order.transform));
-
-        GameObject goal = Obj("Objective", h);
-        objective = Add<ObjectiveManager>(goal);
-        objective.slots = Enumerable.Range(1, 5).Select(i => Add<Image>(Obj("Slot " + i, goal.transform))).ToArray();
-        objective.objectiveText = Label(goal.transform, "Objective text", "");
 
         ui.ingameRetryButton = Btn(h, "Retry", analytics.OnLevelRetry, gc.ResetLevel);
         ui.ingameStoreButton = Btn(h, "Store", gc.RemoveLevel, analytics.OnStoreClicked, ui.DisplayStore);

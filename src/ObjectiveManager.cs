@@ -63,10 +63,17 @@ public class ObjectiveManager : MonoBehaviour
         animation.SetDelay(animationDelay);
     }
 
+    /// <summary>
+    /// Ends the animation and clears the display when the level is removed.
+    /// </summary>
     public void Stop()
     {
         animation.Kill();
         foreach (Image slot in slots)
+        {
             slot.transform.localScale = Vector3.one;
+            slot.gameObject.SetActive(false);
+        }
+        objectiveText.gameObject.SetActive(false);
     }
 }
