@@ -29,13 +29,13 @@ public class Host
         switch (words[0])
         {
             case "tap":
-                string name = string.Join(" ", words.Skip(1));
-                Button button = Buttons().FirstOrDefault(b => b.interactable && Names(b).Contains(name));
-                if (button == null && words.Length > 2)
+                // The longest run of leading words that names a button; the rest of the line is its argument.
+                Button button = null;
+                for (int n = words.Length - 1; n > 0 && button == null; n--)
                 {
-                    name = string.Join(" ", words.Skip(1).Take(words.Length - 2));
-                    scene.tapArgument = words[words.Length - 1];
+                    string name = string.Join(" ", words.Skip(1).Take(n));
                     button = Buttons().FirstOrDefault(b => b.interactable && Names(b).Contains(name));
+                    scene.tapArgument = string.Join(" ", words.Skip(1 + n));
                 }
                 if (button == null) output.Add("nothing to tap: " + string.Join(" ", words.Skip(1)));
                 else button.onClick.Invoke();
@@ -139,6 +139,8 @@ public class Host
 
     static string Stars(params Image[] stars) => new string(stars.Select(s => s.color.a >= 1 ? '*' : '.').ToArray());
 
+    static string World(Vector3 p) => string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##})", p.x, p.y);
+
     public List<string> Show()
     {
         var lines = new List<string>();
@@ -159,12 +161,14 @@ public class Host
         foreach (Atom atom in UnityEngine.Object.FindObjectsOfType<Atom>())
         {
             Vector3 p = atom.transform.position;
-            lines.Add(string.Format(CultureInfo.InvariantCulture, "atom ({0:0.##}, {1:0.##}) bits {2} {3}{4}",
-                p.x, p.y, atom.bits, Colour(atom.bits), atom.movable ? "" : " fixed"));
+            lines.Add(string.Format("atom {0} bits {1} {2}{3}", World(p), atom.bits, Colour(atom.bits), atom.movable ? "" : " fixed"));
         }
         Color[] colours = scene.gc.atomic.GetComponent<Atom>().orbitalColors;
         var slots = scene.objective.slots.Where(i => OnScreen(i.gameObject)).Select(i => Colour((1 << Array.IndexOf(colours, i.color)) - 1));
         if (slots.Any()) lines.Add("objective: " + string.Join(", ", slots));
+        GameObject finger = scene.gc.finger;
+        if (OnScreen(finger)) lines.Add("finger: level-1 hint at " + World(Camera.main.ScreenToWorldPoint(finger.transform.position)));
+        if (scene.flick.GetComponent<SpriteRenderer>().enabled) lines.Add("finger: tutorial flick at " + World(scene.flick.transform.position));
         SoundController sound = scene.sound;
         if (OnScreen(sound.soundIcon.gameObject))
             lines.Add("sound: volume " + (sound.masterMixer.GetFloat("volume", out float volume) ? volume : 0) + " dB, icon " + sound.soundIcon.sprite?.name);

@@ -35,7 +35,9 @@ public class JobTests
     public void WinningAPuzzleLevelShowsTheSummaryAndUnlocksTheNext()
     {
         using var p = new Play();
-        p.Do("tap Play", "swipe 0 -2 up");
+        p.Do("tap Play");
+        Assert.Contains("finger: level-1 hint at (-2, -2)", p.Do("show"));
+        p.Do("swipe -2 -2 right");
         Assert.Equal(UIManager.State.Win, p.State);
         Assert.Equal("Level 1", Text(p, "Summary level"));
         Assert.Equal("Swipes 1 / 1", Text(p, "Summary swipes"));
@@ -52,7 +54,7 @@ public class JobTests
     {
         using var p = new Play();
         p.Do("tap Cascade", "tap Play");
-        var lines = p.Do("swipe 0 -2 up");
+        var lines = p.Do("swipe -2 -2 right");
         Assert.Contains("[electrons] 2 flying", lines);
         Assert.Empty(p.Atoms);
         Assert.Equal(UIManager.State.Win, p.State);
@@ -138,7 +140,7 @@ public class JobTests
     public void AnAdFollowsEnoughWinsAndTheFirstOneAsksToRemoveAds()
     {
         using var p = new Play(g => g.Write("gamedata", new GameData { nextAd = 2 }));
-        p.Do("tap Play", "swipe 0 -2 up");
+        p.Do("tap Play", "swipe -2 -2 right");
         Assert.DoesNotContain("[ad] video", p.Do("tap Next"));
         p.Do("wait 1", "swipe -2 -2 up");
         Assert.Equal(0, p.Scene.gc.nextAd);
@@ -212,7 +214,7 @@ public class JobTests
     public void SettingsToggleSoundShowCreditsAndResetProgress()
     {
         using var p = new Play();
-        p.Do("tap Play", "swipe 0 -2 up", "tap Menu", "tap Settings", "tap Sound");
+        p.Do("tap Play", "swipe -2 -2 right", "tap Menu", "tap Settings", "tap Sound");
         Assert.Contains("sound: volume -80 dB, icon Sound off", p.Do("show"));
         p.Do("tap Sound");
         Assert.Contains("sound: volume 0 dB, icon Sound on", p.Do("show"));
@@ -246,7 +248,7 @@ public class JobTests
         p.Do("tap Tutorial", "tap Basics");
         Assert.Contains("panels: Tutorial basics", p.Do("show"));
         Assert.Equal(new[] { 1, 2 }, p.Atoms.Select(a => a.bits).OrderBy(b => b));
-        p.Do("swipe 0 -2 up");
+        p.Do("swipe -2 -2 right");
         Assert.Contains("text Well done: Well done!", p.Do("show"));
         p.Do("tap Tutorial 1");
         Assert.Equal(new[] { -2f, 2f }, p.Atoms.Select(a => a.transform.position.x).OrderBy(x => x));
@@ -260,8 +262,9 @@ public class JobTests
 
         p.Do("tap Cascade", "tap Tutorial", "tap Goal");
         Assert.Equal(1, GameController.Mode);
-        Assert.True(p.Scene.objective.slots[0].gameObject.activeSelf);
-        Assert.False(p.Scene.objective.slots[1].gameObject.activeSelf);
+        Assert.Contains("objective: green", p.Do("show"));
+        p.Do("tap Show me", "wait 0.6");
+        Assert.Contains(p.Do("show"), l => l.StartsWith("finger: tutorial flick at ("));
         p.Do("tap Done", "tap Tutorial", "tap Cascade tutorial");
         Assert.Equal(new[] { 1, 3 }, p.Atoms.Select(a => a.bits).OrderBy(b => b));
         p.Do("tap Done");
@@ -310,9 +313,11 @@ public class JobTests
         p.Do("tap Save");
         Assert.Equal(new[] { 7 }, p.Level("P4").recipe);
         Assert.Equal(2, p.Level("P4").elements.Count);
-        string mail = "[url] mailto:levels@studio.example?subject=AtomPop%20Level&body=hello";
-        Assert.Contains(mail, p.Do("tap Email hello"));
-        Assert.Contains(mail, p.Do("tap Email hello"));
+        string mail = p.Do("tap Email good level").Single(l => l.StartsWith("[url] mailto:levels@studio.example?subject="));
+        Assert.Contains(mail, p.Do("tap Email good level"));
+        Assert.Contains("%20", mail);
+        Assert.DoesNotContain("%2520", mail);
+        Assert.EndsWith("&body=good level", mail);
         p.Do("tap Leave");
         Assert.Equal(UIManager.State.Main, p.State);
         Assert.Equal(2, p.Level("Ptest").elements.Count);

@@ -85,7 +85,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void SwipesAreRefusedWhenShortFixedOutOfLineOrWhileAnAtomPops()
+    public void SwipesAreRefusedWhenShortFixedOutOfLineOrWhileAnAtomIsPopping()
     {
         using var p = new Play(g => g.WriteLevel("P1", 1, new[] { 7 }, (0, -2, 1, true), (0, 2, 2, false), (2, 0, 4, true)));
         p.Do("tap Play", "wait 1", "swipe 0 -2 up 10", "swipe 0 -2 down", "swipe 0 2 down");
@@ -121,7 +121,7 @@ public class RuleTests
         p.Scene.ui.ChangeState(UIManager.State.NoMoreMoves);
         Assert.Equal(UIManager.State.Test, p.State);
 
-        p.Do("tap Editor", "tap Leave", "tap Play", "swipe 0 -2 up");
+        p.Do("tap Editor", "tap Leave", "tap Play", "swipe -2 -2 right");
         p.Scene.ui.DisplayZeroAtomDialog();
         Assert.Equal(UIManager.State.Win, p.State);
     }
@@ -129,7 +129,7 @@ public class RuleTests
     [Fact]
     public void TurnAndSplitterRedirectAMovingAtom()
     {
-        using var p = new Play();
+        using var p = new Play(g => g.WriteLevel("P1", 1, new[] { 3 }, (0, -2, 1, true), (0, 2, 2, true)));
         p.Do("tap Play", "wait 1");
         var turn = new GameObject("Turn");
         turn.AddComponent<CircleCollider2D>().radius = 0.5f;
@@ -196,7 +196,7 @@ public class RuleTests
         p.Do("wait 1");
         Assert.Equal(Vector3.one, skip.localScale);
 
-        p.Do("tap Back", "tap Tutorial", "tap Basics", "swipe 0 -2 up");
+        p.Do("tap Back", "tap Tutorial", "tap Basics", "swipe -2 -2 right");
         Text wellDone = Object.FindObjectsOfType<Text>().First(t => t.name == "Well done");
         Assert.Equal(1, wellDone.color.a);
     }
