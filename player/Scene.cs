@@ -190,8 +190,10 @@ public class Scene
         levelBar.transform.anchoredPosition = barTransition.outPosition;
         gc.levelText = Label(levelBar.transform, "Level text", "");
 
-        // UI finger of level 1
-        GameObject finger = Obj("Finger", c);
+        // UI finger of level 1, under the Canvas centre so its anchored position counts from there
+        GameObject fingerRoot = Obj("Finger Root", c);
+        fingerRoot.transform.anchoredPosition = new Vector2(540, 960);
+        GameObject finger = Obj("Finger", fingerRoot.transform);
         Add<Image>(finger);
         Add<FingerMotion>(finger).worldPosition = new Vector3(-2, -2, 0);
         finger.SetActive(false);

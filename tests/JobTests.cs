@@ -37,6 +37,9 @@ public class JobTests
         using var p = new Play();
         p.Do("tap Play");
         Assert.Contains("finger: level-1 hint at (-2, -2)", p.Do("show"));
+        string slid = p.Do("wait 2.5", "show").Single(l => l.StartsWith("finger: level-1 hint at ("));
+        float x = float.Parse(slid.Split('(', ',')[1], System.Globalization.CultureInfo.InvariantCulture);
+        Assert.InRange(x, -1.99f, 2f);
         p.Do("swipe -2 -2 right");
         Assert.Equal(UIManager.State.Win, p.State);
         Assert.Equal("Level 1", Text(p, "Summary level"));
