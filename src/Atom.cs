@@ -500,7 +500,7 @@ public class Atom : Particle
         Atom[] atoms = FindObjectsOfType<Atom>();
         foreach (Atom atom in atoms)
         {
-            if(atom.isPopping) 
+            if(atom.isPopping && atom != this) 
             {
                 return;
             }

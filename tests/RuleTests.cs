@@ -135,17 +135,19 @@ public class RuleTests
         turn.AddComponent<CircleCollider2D>().radius = 0.5f;
         turn.AddComponent<TurnBehaviour>();
         turn.transform.position = new Vector3(2, -2, 0);
-        p.Do("swipe 0 -2 right");
         Atom atom = p.Atoms.First(a => a.bits == 1);
+        p.Do("swipe 0 -2 right");
         Assert.Equal(2, atom.transform.position.x, 3);
         Assert.True(atom.transform.position.y < -4);
+        Assert.False(atom.gameObject.activeSelf);   // reset once off screen, and the game judged
+        Assert.Equal(UIManager.State.PuzzleLose, p.State);
 
-        p.Do("tap Retry", "wait 1");
+        p.Do("tap Try again", "wait 1");
         turn.transform.position = new Vector3(-2, -2, 0);
         Object.Destroy(turn.GetComponent<TurnBehaviour>());
         turn.AddComponent<SplitterBehaviour>();
-        p.Do("swipe 0 -2 left");
         atom = p.Atoms.First(a => a.bits == 1);
+        p.Do("swipe 0 -2 left");
         Assert.Equal(-2, atom.transform.position.x, 3);
         Assert.True(atom.transform.position.y < -4);
     }
