@@ -43,12 +43,12 @@ public class Flick : MonoBehaviour
 
     public void DisableFinger()
     {
-        // Cleared before CompleteAll, whose forced OnComplete runs Delay; the Timer it starts then
-        // sees false and stops.
+        // Cleared before the finger's tweens are completed, whose forced OnComplete runs Delay; the
+        // Timer it starts then sees false and stops.
         isEnabled = false;
         sprite.enabled = false;
-        DOTween.CompleteAll();
-        DOTween.KillAll();
+        sprite.DOKill(true);
+        transform.DOKill(true);
         transform.DOMoveX(-3.65f, 0f, false);
     }
 

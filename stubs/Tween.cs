@@ -21,6 +21,7 @@ namespace DG.Tweening
         internal int loops = 1, loopsDone;
         internal Ease ease = DOTween.defaultEaseType;
         internal TweenCallback onStart, onComplete;
+        internal object target;   // the object a shortcut tweens
 
         /// <summary>Moves the tween on by dt seconds; true once it has ended.</summary>
         internal bool Advance(float dt)
@@ -125,7 +126,6 @@ namespace DG.Tweening
             last = 0;
         }
 
-        internal void CompleteChildren() { foreach (Tween t in groups.SelectMany(g => g).Where(t => t != null)) t.Complete(); }
         internal void KillChildren() { foreach (Tween t in groups.SelectMany(g => g).Where(t => t != null)) t.killed = true; }
     }
 
@@ -157,17 +157,6 @@ namespace DG.Tweening
         }
 
         public static Sequence Sequence() => Add(new Sequence());
-
-        /// <summary>Sets every tween to its end and runs its OnComplete.</summary>
-        public static void CompleteAll()
-        {
-            foreach (Tween t in active.ToList())
-            {
-                if (t is Sequence s) s.CompleteChildren();
-                t.Complete();
-                active.Remove(t);
-            }
-        }
 
         public static void KillAll()
         {
@@ -224,37 +213,48 @@ namespace DG.Tweening
     {
         static Vector3 Punch(Vector3 punch, float t, int vibrato) => punch * (float)Math.Sin(t * Math.PI * Math.Max(1, vibrato));
         static Vector3 Shake(float strength) => new Vector3(UnityEngine.Random.Range(-strength, strength), UnityEngine.Random.Range(-strength, strength), 0);
+        static Tweener On(this Tweener t, object target) { t.target = target; return t; }
 
-        public static Tweener DOScale(this Transform tr, Vector3 end, float duration) => DOTween.To(() => tr.localScale, v => tr.localScale = v, end, duration);
+        public static Tweener DOScale(this Transform tr, Vector3 end, float duration) => DOTween.To(() => tr.localScale, v => tr.localScale = v, end, duration).On(tr);
         public static Tweener DOScale(this Transform tr, float end, float duration) => tr.DOScale(new Vector3(end, end, end), duration);
-        public static Tweener DOMove(this Transform tr, Vector3 end, float duration) => DOTween.To(() => tr.position, v => tr.position = v, end, duration);
+        public static Tweener DOMove(this Transform tr, Vector3 end, float duration) => DOTween.To(() => tr.position, v => tr.position = v, end, duration).On(tr);
         public static Tweener DOMoveX(this Transform tr, float end, float duration, bool snapping = false) =>
-            DOTween.To(() => tr.position.x, v => tr.position = new Vector3(v, tr.position.y, tr.position.z), end, duration);
-        public static Tweener DOLocalMove(this Transform tr, Vector3 end, float duration) => DOTween.To(() => tr.localPosition, v => tr.localPosition = v, end, duration);
+            DOTween.To(() => tr.position.x, v => tr.position = new Vector3(v, tr.position.y, tr.position.z), end, duration).On(tr);
+        public static Tweener DOLocalMove(this Transform tr, Vector3 end, float duration) => DOTween.To(() => tr.localPosition, v => tr.localPosition = v, end, duration).On(tr);
         public static Tweener DOLocalMoveZ(this Transform tr, float end, float duration) =>
-            DOTween.To(() => tr.localPosition.z, v => tr.localPosition = new Vector3(tr.localPosition.x, tr.localPosition.y, v), end, duration);
+            DOTween.To(() => tr.localPosition.z, v => tr.localPosition = new Vector3(tr.localPosition.x, tr.localPosition.y, v), end, duration).On(tr);
         public static Tweener DORotate(this Transform tr, Vector3 end, float duration) =>
-            DOTween.To(() => tr.rotation.eulerAngles, v => tr.rotation = Quaternion.Euler(v), end, duration);
+            DOTween.To(() => tr.rotation.eulerAngles, v => tr.rotation = Quaternion.Euler(v), end, duration).On(tr);
         public static Tweener DOPunchScale(this Transform tr, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1) =>
-            DOTween.Wobble(() => tr.localScale, v => tr.localScale = v, t => Punch(punch, t, vibrato), duration);
+            DOTween.Wobble(() => tr.localScale, v => tr.localScale = v, t => Punch(punch, t, vibrato), duration).On(tr);
         public static Tweener DOShakeScale(this Transform tr, float duration, float strength, int vibrato, float randomness, bool fadeOut) =>
-            DOTween.Wobble(() => tr.localScale, v => tr.localScale = v, t => Shake(strength), duration);
+            DOTween.Wobble(() => tr.localScale, v => tr.localScale = v, t => Shake(strength), duration).On(tr);
         public static Tweener DOShakePosition(this Camera cam, float duration, float strength, int vibrato, float randomness = 90, bool fadeOut = true) =>
-            DOTween.Wobble(() => cam.transform.localPosition, v => cam.transform.localPosition = v, t => Shake(strength), duration);
+            DOTween.Wobble(() => cam.transform.localPosition, v => cam.transform.localPosition = v, t => Shake(strength), duration).On(cam);
 
         public static Tweener DOAnchorPos(this RectTransform rt, Vector2 end, float duration) =>
-            DOTween.To(() => (Vector3)rt.anchoredPosition, v => rt.anchoredPosition = v, end, duration);
+            DOTween.To(() => (Vector3)rt.anchoredPosition, v => rt.anchoredPosition = v, end, duration).On(rt);
         public static Tweener DOAnchorPosX(this RectTransform rt, float end, float duration) =>
-            DOTween.To(() => rt.anchoredPosition.x, v => rt.anchoredPosition = new Vector2(v, rt.anchoredPosition.y), end, duration);
+            DOTween.To(() => rt.anchoredPosition.x, v => rt.anchoredPosition = new Vector2(v, rt.anchoredPosition.y), end, duration).On(rt);
         public static Tweener DOAnchorPosY(this RectTransform rt, float end, float duration) =>
-            DOTween.To(() => rt.anchoredPosition.y, v => rt.anchoredPosition = new Vector2(rt.anchoredPosition.x, v), end, duration);
+            DOTween.To(() => rt.anchoredPosition.y, v => rt.anchoredPosition = new Vector2(rt.anchoredPosition.x, v), end, duration).On(rt);
 
-        public static Tweener DOColor(this SpriteRenderer sr, Color end, float duration) => DOTween.To(() => sr.color, c => sr.color = c, end, duration);
+        /// <summary>Kills the running tweens that this component's shortcuts made, completing them first when asked.</summary>
+        public static void DOKill(this Component target, bool complete = false)
+        {
+            foreach (Tween t in DOTween.active.Where(t => t.target == target).ToList())
+            {
+                if (complete) t.Complete();
+                t.Kill();
+            }
+        }
+
+        public static Tweener DOColor(this SpriteRenderer sr, Color end, float duration) => DOTween.To(() => sr.color, c => sr.color = c, end, duration).On(sr);
         public static Tweener DOBlendableColor(this SpriteRenderer sr, Color end, float duration) => sr.DOColor(end, duration);
         public static Tweener DOFade(this Graphic g, float end, float duration) =>
-            DOTween.To(() => g.color.a, a => g.color = new Color(g.color.r, g.color.g, g.color.b, a), end, duration);
-        public static Tweener DOTime(this TrailRenderer tr, float end, float duration) => DOTween.To(() => tr.time, v => tr.time = v, end, duration);
+            DOTween.To(() => g.color.a, a => g.color = new Color(g.color.r, g.color.g, g.color.b, a), end, duration).On(g);
+        public static Tweener DOTime(this TrailRenderer tr, float end, float duration) => DOTween.To(() => tr.time, v => tr.time = v, end, duration).On(tr);
         public static Tweener DOSetFloat(this AudioMixer mixer, string name, float end, float duration) =>
-            DOTween.To(() => mixer.GetFloat(name, out float v) ? v : 0, v => mixer.SetFloat(name, v), end, duration);
+            DOTween.To(() => mixer.GetFloat(name, out float v) ? v : 0, v => mixer.SetFloat(name, v), end, duration).On(mixer);
     }
 }

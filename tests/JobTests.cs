@@ -251,8 +251,12 @@ public class JobTests
         p.Do("tap Tutorial", "tap Basics");
         Assert.Contains("panels: Tutorial basics", p.Do("show"));
         Assert.Equal(new[] { 1, 2 }, p.Atoms.Select(a => a.bits).OrderBy(b => b));
-        p.Do("swipe -2 -2 right");
+        p.Do("tap Show me");
+        TutorialCongrats congrats = Object.FindObjectOfType<TutorialCongrats>();
+        congrats.In();
+        p.Do("swipe -2 -2 right", "wait 1");
         Assert.Contains("text Well done: Well done!", p.Do("show"));
+        Assert.Equal(congrats.outScale, (Vector2)congrats.transform.localScale);   // the swipe leaves the popup's own timer running
         p.Do("tap Tutorial 1");
         Assert.Equal(new[] { -2f, 2f }, p.Atoms.Select(a => a.transform.position.x).OrderBy(x => x));
         p.Do("tap Tutorial 2");
