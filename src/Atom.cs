@@ -39,6 +39,7 @@ public class Atom : Particle
 	private int emitDirection;								//What direction particles 'bit' (hit) this Atom came from (used in Cascade mode)
 
 	public Color[] orbitalColors = new[] {					//When the Atom gets this many electrons, it will change to this color
+		new Color(.64f,.45f,.96f,1), 
 		new Color(.43f,.76f,1,1), 
 		new Color(.59f,.96f,.41f,1), 
 		new Color(.89f,.94f,.41f,1), 
@@ -104,8 +105,6 @@ public class Atom : Particle
 		if(fade)
 		{
 			colorTintSequence = DOTween.Sequence();
-			// electronQty indexes orbitalColors, which holds four entries, so four set bits would
-			// index past the end.
 			colorTintSequence.Append(sr.GetComponent<SpriteRenderer>().DOBlendableColor(orbitalColors[electronQty], 1));
 			colorTintSequence.Play();
 		}

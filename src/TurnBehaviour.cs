@@ -39,8 +39,8 @@ public class TurnBehaviour : MonoBehaviour
 			}
 		}
 		if (other.tag == "Electron") {
-			// Only exact multiples of 90 turn an electron.
-			int direction = (int)other.transform.rotation.eulerAngles.z;
+			// Rounded, so an angle a little under a multiple of 90 still turns the electron.
+			int direction = Mathf.RoundToInt(other.transform.rotation.eulerAngles.z) % 360;
 			
 			Debug.Log ("Turning Electron: " + direction);
 			//if horz, turn the direction of travel by 90deg
