@@ -49,12 +49,9 @@ public class AnalyticsManager : MonoBehaviour
         Debug.Log("Level: " + GameController.Level.ToString());
     }
 
-    /// <summary>
-    /// Writes only level and ads; any mode value sent with this event is whatever an earlier call
-    /// left.
-    /// </summary>
     public void OnLevelRetry()
     {
+        dict["mode"] = GameController.Mode.ToString();
         dict["level"] = GameController.Level.ToString();
         dict["ads"] = gc.adsEnabled;
 

@@ -316,7 +316,7 @@ public class GameController : MonoBehaviour {
         // Decide what to do after displaying an ad, one for a normal ad 
         // and one for the ad that is played to skip a level
 
-        if (adHasPlayed) {
+        if (adHasPlayed && !levelSkipped) {
             SaveLevelEnabled ();
             GetNext ();
         }
@@ -331,17 +331,16 @@ public class GameController : MonoBehaviour {
     // continues to display one
     public void CheckAd () {
 
-        // nextAd is decremented outside this class; an ad plays once it reaches zero or below.
-        // With playsToNextAd 5, the sixth continue after a reset shows an ad.
-        if (nextAd <= 0 && adsEnabled) {
+        // nextAd is decremented outside this class; an ad plays once it reaches zero or below and
+        // one is ready. With playsToNextAd 5, the sixth continue after a reset shows an ad.
+        if (nextAd <= 0 && adsEnabled && Advertisement.IsReady ("video")) {
             nextAd = playsToNextAd;
             // The counter is saved before the ad shows, so quitting mid-ad does not replay it on
             // the next launch.
             SaveGameData ();
 
             adHasPlayed = true;
-            // GetNext is not called here. The ad result callback advances the level instead, and
-            // if the ad is not ready nothing advances.
+            // GetNext is not called here. The ad result callback advances the level instead.
             ShowAd ();
         } else {
             GetNext ();
@@ -694,9 +693,9 @@ public class GameController : MonoBehaviour {
     public Atom ClosestAtom (Vector2 fingerPosition) {
 
         float grabRange = 150f;
-        // Starting at (1000,1000) makes the first atom within grabRange always win the first
-        // comparison, unless the finger is near that point.
-        Vector2 currentClosestDistancePosition = Vector2.one * 1000;
+        // Starting at infinity makes the first atom within grabRange always win the first
+        // comparison.
+        Vector2 currentClosestDistancePosition = Vector2.positiveInfinity;
         Atom selectedAtom = null;
 
         foreach (Atom atom in atoms.Values) {

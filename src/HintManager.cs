@@ -155,7 +155,7 @@ public class HintManager : MonoBehaviour
                     // Must be set before the coroutine starts. ShowAllowedDirections only waits
                     // between atoms while show is true.
                     show = true;
-                    StartCoroutine(ShowAllowedDirections());
+                    StartCoroutine(directionsRoutine = ShowAllowedDirections());
                     break;
                 case 5:
                     delay = 0f;
@@ -195,7 +195,7 @@ public class HintManager : MonoBehaviour
         // walkthrough.
         if (show)
         {
-            StopCoroutine(ShowAllowedDirections());
+            StopCoroutine(directionsRoutine);
             show = false;
             ResetDirectionUI();
             foreach(Atom atom in gc.atoms.Values)
@@ -209,6 +209,7 @@ public class HintManager : MonoBehaviour
     }
 
     bool show;
+    IEnumerator directionsRoutine;
     /// <summary>
     /// Highlights each active atom in turn. It moves the direction UI over the atom and scales the
     /// atom to 1.25 for 1.5 seconds. Once show is false, the rest of the atoms are reset without

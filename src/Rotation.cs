@@ -12,7 +12,7 @@ public class Rotation : MonoBehaviour
 	
 	private void Rotate()
 	{
-		// The angle per call is speed times the last frame's delta time.
-		transform.Rotate(Vector3.forward * Time.deltaTime * speed);
+		// The angle per call is speed times the 0.025 s interval between calls.
+		transform.Rotate(Vector3.forward * 0.025f * speed);
 	}
 }
